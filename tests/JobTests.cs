@@ -118,8 +118,9 @@ public class JobTests
 	public void DieRollsThroughFacesAndACrankClearsIt()
 	{
 		PlayerPrefs.SetInt("Number0", 6);
-		Assert.Matches(" delta=[1-6] ", Run("key R"));
+		Assert.Matches(" delta=[1-6] ", Run("shake"));
 		Assert.Matches(@" delta=\[[1-6]\] ", Run("wait 3"));
+		Assert.Matches(" delta=[1-6] ", Run("key R"));
 		Assert.Contains(" delta=+1 ", Run("down 240 600;move 340 500"));
 	}
 
@@ -157,9 +158,11 @@ public class JobTests
 	public void MuteStopsSoundsAcrossARestart()
 	{
 		Assert.Contains("icons=mutedTex,", Run("menu;mute"));
+		Assert.EndsWith(" sounds=", Run("down 240 600;up"));
 		string line = Restart("down 240 600;up");
 		Assert.Contains("icons=mutedTex,", line);
 		Assert.EndsWith(" sounds=", line);
+		Assert.EndsWith(" sounds=up", Run("menu;mute;down 240 600;up"));
 	}
 
 	[Fact]
@@ -172,7 +175,9 @@ public class JobTests
 	[Fact]
 	public void MenuButtonShowsAndHidesItsSiblings()
 	{
-		Assert.Contains("shown=help,menu buttons", Run("menu").Replace(" icons=unmutedTex,sleepTex sleep=system", ""));
+		string open = Run("menu");
+		Assert.Contains("shown=help,menu ", open);
+		Assert.Contains("buttons=0.50,0.50 ", open);
 		Assert.Contains("shown=help icons", Run("menu"));
 	}
 
