@@ -28,7 +28,7 @@ public class MenuButton : MonoBehaviour {
 		else
 		{
 			// Fades with the controller's zeroFade, so the button dims once the screen sits idle.
-			myImage.color = new Color(1,1,1,controller.fadeScale * controller.zeroFade);
+			myImage.color = new Color(1,1,1,fadeScale * controller.zeroFade);
 		}
 	}
 

@@ -460,7 +460,7 @@ public class NumberManager : MonoBehaviour {
 				float segment_size = 360.0f/segments;
 				// Each segment of 360/segments degrees is one step, offset by half a segment;
 				// counter-clockwise turns raise accumAngle, so delta is its negative.
-				int nuDelta = ((int)((accumAngle-segment_size/2.0f)/segment_size));
+				int nuDelta = Mathf.CeilToInt((accumAngle-segment_size/2.0f)/segment_size);
 				delta = -nuDelta;
 				if (delta != oldDelta)
 				{

@@ -30,7 +30,7 @@ public class SaveLoadButton : MonoBehaviour {
 		}
 		else
 		{
-			myImage.color = new Color(1,1,1,controller.fadeScale * controller.zeroFade);
+			myImage.color = new Color(1,1,1,fadeScale * controller.zeroFade);
 		}
 
 		// Holding keeps the UI awake; once the save fires, holding clears so one hold saves only

@@ -41,7 +41,7 @@ public class JobTests
 		Assert.EndsWith(" sounds=up", lifted);
 		Assert.Matches("bg=#00[1-9A-F].00 ", Run("wait 0"));
 		Assert.Equal(3, PlayerPrefs.GetInt("Number0"));
-		lifted = Run("down 400 380;move 340 500;move 240 600;move 140 500;up");
+		lifted = Run("down 400 380;move 340 500;move 240 600;up");
 		Assert.StartsWith("number=0 ", lifted);
 		Assert.EndsWith(" sounds=down", lifted);
 		Assert.Matches("bg=#[1-9A-F].0000 ", Run("wait 0"));

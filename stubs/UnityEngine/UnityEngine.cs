@@ -151,6 +151,7 @@ namespace UnityEngine
 		public static float Clamp01(float value) { return value < 0 ? 0 : value > 1 ? 1 : value; }
 		public static int Abs(int value) { return System.Math.Abs(value); }
 		public static float Atan2(float y, float x) { return (float)System.Math.Atan2(y, x); }
+		public static int CeilToInt(float value) { return (int)System.Math.Ceiling(value); }
 		public static float Max(float a, float b) { return System.Math.Max(a, b); }
 	}
 
