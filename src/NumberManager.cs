@@ -328,8 +328,7 @@ public class NumberManager : MonoBehaviour {
 			zeroFade = Mathf.Clamp01(zeroFade - Time.deltaTime * zeroFadeSpeed);
 		}
 		deltaFade = Mathf.Clamp01(deltaFade - Time.deltaTime * deltaFadeSpeed);
-		Color lerpedColor = Color.Lerp(Color.black,pulseColor,Mathf.Clamp01(pulseTimer/pulseLength));
-		Camera.main.backgroundColor = lerpedColor;
+		Camera.main.backgroundColor = Color.Lerp(Color.black,pulseColor,Mathf.Clamp01(pulseTimer/pulseLength));
 
 		if (Input.GetMouseButton(0))
 		{
@@ -460,8 +459,7 @@ public class NumberManager : MonoBehaviour {
 				float segment_size = 360.0f/segments;
 				// Each segment of 360/segments degrees is one step, offset by half a segment;
 				// counter-clockwise turns raise accumAngle, so delta is its negative.
-				int nuDelta = Mathf.CeilToInt((accumAngle-segment_size/2.0f)/segment_size);
-				delta = -nuDelta;
+				delta = -Mathf.CeilToInt((accumAngle-segment_size/2.0f)/segment_size);
 				if (delta != oldDelta)
 				{
 					oldDelta = delta;
